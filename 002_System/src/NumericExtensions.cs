@@ -1,0 +1,13 @@
+using System;
+
+namespace System
+{
+    public static class NumericExtensions
+    {
+        public static double RoundUp(this double value, int precision)
+        {
+            double mod = Math.Pow(10.0, (double)precision);
+            return Math.Ceiling(value * mod) / mod;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace System.Securities
+{
+    public class ConfirmTokenErrorException : SecurityException
+    {
+        public ConfirmTokenErrorException()
+            : base("ConfirmTokenError")
+        {
+        }
+    }
+}
