@@ -1,3 +1,8 @@
+/*
+ * Maps the Ioc configuration section: an assembly name, a provider type name, and collections of
+ * entity, type and assembly elements, each bound to the attribute or child element named in its
+ * ConfigurationProperty.
+ */
 using System.Configuration;
 
 namespace System.Configuration.Ioc
@@ -10,16 +15,28 @@ namespace System.Configuration.Ioc
             return (IocSection)config.GetSection("ioC");
         }
 
-        [ConfigurationProperty("provider", IsRequired = true)]
+        [ConfigurationProperty("assemblyName")]
+        public string AssemblyName
+        {
+            get { return (string)this["assemblyName"]; }
+            set { this["assemblyName"] = value; }
+        }
+
+        /// <summary>
+        /// When the attribute is omitted, the provider defaults to this "type, assembly" name.
+        /// </summary>
+        [ConfigurationProperty("provider", DefaultValue = "System.WindsorIocProvider, System.Plus")]
         public string Provider
         {
             get { return (string)base["provider"]; }
+            set { this["provider"] = value; }
         }
 
         [ConfigurationProperty("entities")]
         public EntityElementCollection Entities
         {
             get { return (EntityElementCollection)this["entities"]; }
+            set { this["entities"] = value; }
         }
 
         [ConfigurationProperty("types")]
@@ -32,6 +49,7 @@ namespace System.Configuration.Ioc
         public AssemblyElementCollection Assemblies
         {
             get { return (AssemblyElementCollection)this["assemblies"]; }
+            set { this["assemblies"] = value; }
         }
     }
 }
