@@ -10,7 +10,7 @@ namespace System
     /// </summary>
     public class TemplateHelper
     {
-        public static Regex regex = new Regex(@"\$\{(?<name>[^}]+)(?:\:(?<format>[^}]+?))?\}", RegexOptions.Compiled | RegexOptions.CultureInvariant);
+        public static Regex regex = new Regex(@"\$\{(?<name>[^}:]+)(?:\:(?<format>[^}]+?))?\}", RegexOptions.Compiled | RegexOptions.CultureInvariant);
 
         /// <summary>
         /// 範本轉換

@@ -11,7 +11,7 @@ namespace System
         {
             return Transform("Templates", templateName, datas);
         }
-        public static Regex regex = new Regex(@"\$\{(?<name>[^}]+)(?:\:(?<format>[^}]+?))?\}", RegexOptions.Compiled | RegexOptions.CultureInvariant);
+        public static Regex regex = new Regex(@"\$\{(?<name>[^}:]+)(?:\:(?<format>[^}]+?))?\}", RegexOptions.Compiled | RegexOptions.CultureInvariant);
         
         public static string Transform(string templatePath, string templateName, IDictionary<string, object> datas)
         {
