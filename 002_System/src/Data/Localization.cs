@@ -7,4 +7,11 @@ namespace System.Data
     {
         public virtual ILocalizable<T> Owner { get; set; }
     }
+
+    /// <summary>
+    /// 多語系內容
+    /// </summary>
+    public class Localization
+    {
+    }
 }

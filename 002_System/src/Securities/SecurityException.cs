@@ -1,6 +1,15 @@
 namespace System.Securities
 {
     /// <summary>
+    /// 驗證相關例外
+    /// </summary>
+    public class SecurityException : Exception
+    {
+        public SecurityException(string message)
+            : base(message)
+        { }
+    }
+    /// <summary>
     /// 代表該帳號已為他人使用
     /// </summary>
     public class UserExistedException : SecurityException

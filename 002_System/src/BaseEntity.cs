@@ -1,0 +1,9 @@
+namespace System
+{
+    /// <summary>
+    /// 實體
+    /// </summary>
+    public abstract class BaseEntity<TKey> : Identifiable<TKey>
+    {
+    }
+}
