@@ -196,7 +196,7 @@ namespace System
         /// <param name="subDir">相對路徑</param>
         public static void CreateDirectory(params string[] subDir)
         {
-            if (subDir == null && subDir.Length == 0)
+            if (subDir == null || subDir.Length == 0)
             {
                 throw new Exception("檔案路徑不得為空");
             }

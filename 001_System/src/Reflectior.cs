@@ -121,7 +121,7 @@ namespace System
         /// <returns></returns>
         public static object GetProperty<T>(Type source, string propertyName, bool ignoreCase = false)
         {
-            return (T)GetPropertyCore(source, null, propertyName, false);
+            return (T)GetPropertyCore(source, null, propertyName, ignoreCase);
         }
 
         /// <summary>
@@ -227,7 +227,7 @@ namespace System
         public static object GetField(object source, string fieldName, bool ignoreCase = false)
         {
             var type = source.GetType();
-            var behavor = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | (ignoreCase ? 0 : BindingFlags.IgnoreCase);
+            var behavor = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | (ignoreCase ? BindingFlags.IgnoreCase : 0);
             return type.GetField(fieldName, behavor)
                 .GetValue(source);
         }

@@ -224,7 +224,7 @@ namespace System
         /// <returns></returns>
         public static void CreateDirectory(params string[] subDir)
         {
-            if (subDir == null && subDir.Length == 0)
+            if (subDir == null || subDir.Length == 0)
             {
                 throw new Exception("檔案路徑不得為空");
             }

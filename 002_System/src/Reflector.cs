@@ -531,13 +531,11 @@ namespace System
                                 {
                                     continue;
                                 }
-
-                                finalMethod = methodInfo.MakeGenericMethod(generics);
                             }
 
                             if (isOk)
                             {
-                                finalMethod = methodInfo;
+                                finalMethod = methodInfo.IsGenericMethod ? methodInfo.MakeGenericMethod(generics) : methodInfo;
                                 break;
                             }
                         }

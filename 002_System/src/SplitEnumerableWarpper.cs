@@ -94,7 +94,6 @@ namespace System
 
             public void Dispose()
             {
-                enumerator.Dispose();
             }
 
             #endregion

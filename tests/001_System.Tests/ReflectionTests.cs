@@ -74,6 +74,13 @@ namespace System.Tests
         }
 
         [Fact]
+        public void IgnoreCaseFindsFieldsAndStaticProperties()
+        {
+            Assert.Equal("field", Reflectior.GetField(new Owner(), "SECRET", true));
+            Assert.Equal("owner", Reflectior.GetProperty<string>(typeof(Owner), "kind", true));
+        }
+
+        [Fact]
         public void GetMethodPicksTheOverloadByLengthOrByTypes()
         {
             Assert.Equal(2, Reflectior.GetMethod(typeof(Owner), "Echo", 2).GetParameters().Length);

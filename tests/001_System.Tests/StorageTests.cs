@@ -86,6 +86,13 @@ namespace System.Tests
         }
 
         [Fact]
+        public void CreateDirectoryRefusesANullOrEmptyList()
+        {
+            Assert.Throws<Exception>(() => FileHelper.CreateDirectory((string[])null));
+            Assert.Throws<Exception>(() => FileHelper.CreateDirectory());
+        }
+
+        [Fact]
         public void TemplatesFillTheirPlaceholders()
         {
             var datas = new Dictionary<string, object> { { "name", "Ann" }, { "total", 3.5 } };

@@ -122,6 +122,16 @@ namespace System.Tests
         }
 
         [Fact]
+        public void GetMethodMakesTheFirstMatchingGenericOverload()
+        {
+            var select = Reflector.GetMethod(typeof(Enumerable), "Select",
+                new[] { typeof(int), typeof(string) }, new[] { typeof(Collections.IEnumerable), typeof(Delegate) });
+            Assert.Equal(new[] { typeof(int), typeof(string) }, select.GetGenericArguments());
+            var result = (IEnumerable<string>)Reflector.Invoke(null, select, new[] { 1, 2 }, new Func<int, string>(x => "n" + x));
+            Assert.Equal(new[] { "n1", "n2" }, result);
+        }
+
+        [Fact]
         public void DerivedTypesAreFoundInTheLoadedAssemblies()
         {
             Assert.Contains(typeof(CoreTests).Assembly, Reflector.GetAssemblies());
@@ -194,6 +204,13 @@ namespace System.Tests
             FileHelper.CreateDirectory("Made", "Deep");
             Assert.True(FileHelper.ExistsDirectory(Path.Combine("Made", "Deep")));
             Assert.False(FileHelper.ExistsDirectory("Never"));
+        }
+
+        [Fact]
+        public void CreateDirectoryRefusesANullOrEmptyList()
+        {
+            Assert.Throws<Exception>(() => FileHelper.CreateDirectory((string[])null));
+            Assert.Throws<Exception>(() => FileHelper.CreateDirectory());
         }
 
         [Fact]

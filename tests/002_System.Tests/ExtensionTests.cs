@@ -91,6 +91,14 @@ namespace System.Tests
             new List<int> { 1, 2, 3, 4, 5 }.Split(2, batch => batches.Add(batch.ToArray()));
             Assert.Equal(new[] { new[] { 1, 2 }, new[] { 3, 4 }, new[] { 5 } }, batches);
             Assert.Throws<ArgumentException>(() => new[] { 1 }.Split(0, x => { }));
+            var lazy = new List<int[]>();
+            Enumerable.Range(1, 5).Split(2, batch =>
+            {
+                var items = new List<int>();
+                foreach (var item in batch) items.Add(item);
+                lazy.Add(items.ToArray());
+            });
+            Assert.Equal(new[] { new[] { 1, 2 }, new[] { 3, 4 }, new[] { 5 } }, lazy);
 
             var set = new[] { 1, 1, 2 }.ToHashSet();
             Assert.Equal(2, set.Count);
