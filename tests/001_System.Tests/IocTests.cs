@@ -1,26 +1,8 @@
 using System.Provider.Caching;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace System.Tests
 {
-    public interface IGreeter
-    {
-        string Greet();
-    }
-
-    public class Greeter : IGreeter
-    {
-        private readonly string name;
-
-        public Greeter() : this("world") { }
-
-        public Greeter(string name) { this.name = name; }
-
-        public string Greet() { return "hello " + name; }
-    }
-
     public interface IShape { }
 
     public class Square : IShape { }

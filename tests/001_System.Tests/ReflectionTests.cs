@@ -4,31 +4,6 @@ using Xunit;
 
 namespace System.Tests
 {
-    public class Owner
-    {
-        public static string Kind { get { return "owner"; } }
-
-        private string secret = "field";
-
-        public Owner Parent { get; set; }
-
-        public string Name { get; set; }
-
-        public int Count { get; set; }
-
-        public DayOfWeek Day { get; set; }
-
-        private int Add(int a, int b) { return a + b; }
-
-        public string Echo(string text) { return text; }
-
-        public string Echo(string text, int times) { return string.Concat(Enumerable.Repeat(text, times)); }
-    }
-
-    public class Repository<T> { }
-
-    public class OwnerRepository : Repository<Owner> { }
-
     public class ReflectionTests
     {
         [Fact]
