@@ -28,7 +28,7 @@ namespace System
         {
             if (value.HasValue)
             {
-                return Decode(value.Value, messages);
+                return Decode(value.Value, messages, defaultMessage);
             }
             else
             {

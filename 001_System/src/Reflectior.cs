@@ -13,15 +13,15 @@ namespace System
     /// </summary>
     public static class Reflectior
     {
-        private static IDictionary<Type, IEnumerable<Type>> DerivedTypes
+        private static IDictionary<string, IEnumerable<Type>> DerivedTypes
         {
             get
             {
                 var cacheName = "ReflectionHelperDerivedTypes";
-                var types = Cacher.GetCache<Dictionary<Type, IEnumerable<Type>>>(cacheName);
+                var types = Cacher.GetCache<Dictionary<string, IEnumerable<Type>>>(cacheName);
                 if (types == null)
                 {
-                    types = new Dictionary<Type, IEnumerable<Type>>();
+                    types = new Dictionary<string, IEnumerable<Type>>();
                     Cacher.SetCache(cacheName, types, DateTime.Now.AddDays(1));
                 }
                 return types;
@@ -332,6 +332,7 @@ namespace System
                 if (methods.Length == 1)
                 {
                     method = methods[0];
+                    if (method.IsGenericMethodDefinition && generics != null) method = method.MakeGenericMethod(generics);
                 }
                 else
                 {
@@ -399,7 +400,8 @@ namespace System
             lock (DerivedTypes)
             {
                 IEnumerable<Type> types;
-                if (!DerivedTypes.TryGetValue(baseType, out types))
+                var key = assemblies.Join(x => x.ManifestModule.Name) + "|" + baseType.FullName;
+                if (!DerivedTypes.TryGetValue(key, out types))
                 {
                     var ts = new List<Type>();
 
@@ -428,7 +430,7 @@ namespace System
 
                     types = ts;
 
-                    DerivedTypes.Add(baseType, ts);
+                    DerivedTypes.Add(key, ts);
                 }
                 return types;
             }
@@ -518,6 +520,7 @@ namespace System
             {
                 type = result.GetType();
                 source = result;
+                behavor = (behavor & ~BindingFlags.Static) | BindingFlags.Instance;
                 result = type.InvokeMember(properties[i], behavor, null, source, null);
             }
             return result;

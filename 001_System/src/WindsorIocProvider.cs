@@ -1,6 +1,7 @@
 /*
  * IIocProvider on Castle Windsor. Initialize registers each entry of the section's types under its
- * baseType, or under itself where that is empty, then hands the container to the extension
+ * baseType, or under itself where that is empty, named after its base type and its class so that
+ * one class may serve several base types, then hands the container to the extension
  * callback. Registered types give a new object at each New; New passes its arguments to the
  * constructor by their types. The same file serves both parts: one part's TypeElement gives type
  * names, the other's gives Type values.
@@ -37,12 +38,12 @@ namespace System
 
         public void Register(Type baseType, Type targetType)
         {
-            container.Register(Component.For(baseType).ImplementedBy(targetType).LifestyleTransient());
+            container.Register(Component.For(baseType).ImplementedBy(targetType).Named(baseType.FullName + "|" + targetType.FullName).LifestyleTransient());
         }
 
         public void RegisterInstance(Type baseType, object instance)
         {
-            container.Register(Component.For(baseType).Instance(instance));
+            container.Register(Component.For(baseType).Instance(instance).Named(baseType.FullName + "|" + instance.GetType().FullName));
         }
 
         public T New<T>(params object[] args)

@@ -32,7 +32,7 @@ namespace System
         public static string Decode<T>(this Nullable<T> value, IDictionary<int, string> messages, string defaultMessage = null) where T : struct
         {
             if (value.HasValue)
-                return Decode(value.Value, messages);
+                return Decode(value.Value, messages, defaultMessage);
             else
             {
                 if (defaultMessage == null)

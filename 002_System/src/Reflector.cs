@@ -258,8 +258,8 @@ namespace System
         /// <summary>
         /// Walks a dotted path one segment at a time with InvokeMember, which reads whichever field
         /// or property has the name. For example, "Address.City" reads Address on source, then City
-        /// on the returned object. The binding flags are chosen once, from whether source is null,
-        /// and reused for every later segment.
+        /// on the returned object. The first segment is static when source is null; every later
+        /// segment is an instance member of the previous value.
         /// </summary>
         static object GetPropertyCore(Type type, object source, string propertyName, bool ignoreCase = false)
         {
@@ -287,6 +287,7 @@ namespace System
                 // members declared only on a derived type can still be reached.
                 type = value.GetType();
                 source = value;
+                attr = (attr & ~BindingFlags.Static) | BindingFlags.Instance;
                 value = type.InvokeMember(properotyNames[i], attr, null, source, null);
             }
 
@@ -482,7 +483,8 @@ namespace System
 
         /// <summary>
         /// Only when both generics and arguemnts are null is the plain name lookup used. A method
-        /// that is the only one of its name is returned without checking its arguments. Otherwise
+        /// that is the only one of its name is returned without checking its arguments, made with
+        /// generics when it is generic. Otherwise
         /// each overload with the same parameter count is checked one position at a time, and
         /// overloads whose number of generic arguments differs from generics.Length are skipped.
         /// The first overload that passes is returned, or null if none does.
@@ -501,6 +503,7 @@ namespace System
                 if (methods.Length == 1)
                 {
                     finalMethod = methods[0];
+                    if (finalMethod.IsGenericMethodDefinition && generics != null) finalMethod = finalMethod.MakeGenericMethod(generics);
                 }
                 else
                 {

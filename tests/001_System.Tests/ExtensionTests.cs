@@ -125,6 +125,7 @@ namespace System.Tests
             Assert.Equal("c", 7.Decode("a", "b", "c"));
             Assert.Equal("c", ((int?)null).Decode("a", "b", "c"));
             Assert.Equal("two", ((int?)null).Decode(messages));
+            Assert.Equal("other", ((int?)7).Decode(messages, "other"));
         }
 
         [Fact]

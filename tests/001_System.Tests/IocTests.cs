@@ -5,7 +5,9 @@ namespace System.Tests
 {
     public interface IShape { }
 
-    public class Square : IShape { }
+    public interface IPolygon { }
+
+    public class Square : IShape, IPolygon { }
 
     public class MemoryCacheProvider : ICacheProvider
     {
@@ -38,6 +40,8 @@ namespace System.Tests
             Ioc.Register(typeof(IShape), typeof(Square));
             Assert.True(Ioc.Exist(typeof(IShape)));
             Assert.NotSame(Ioc.New<IShape>(), Ioc.New<IShape>());
+            Ioc.Register(typeof(IPolygon), typeof(Square));
+            Assert.IsType<Square>(Ioc.New<IPolygon>());
         }
     }
 }

@@ -34,6 +34,7 @@ namespace System.Tests
             Assert.Equal("parent", Reflectior.GetProperty<string>(owner, "parent.name", true));
             Assert.Equal("owner", Reflectior.GetProperty(typeof(Owner), "Kind"));
             Assert.Equal("owner", Reflectior.GetProperty<string>(typeof(Owner), "Kind"));
+            Assert.Equal(5, Reflectior.GetProperty(typeof(Owner), "Kind.Length"));
 
             Reflectior.SetProperty(owner, "Count", "42", true);
             Reflectior.SetProperty(owner, "Day", "Monday", true);
@@ -70,6 +71,9 @@ namespace System.Tests
 
             var echo = Reflectior.GetMethod(typeof(Owner), "Echo", new Type[0], new[] { typeof(string), typeof(int) });
             Assert.Equal(2, echo.GetParameters().Length);
+
+            var cast = Reflectior.GetMethod(typeof(Enumerable), "Cast", new[] { typeof(int) }, new[] { typeof(Collections.IEnumerable) });
+            Assert.Equal(new[] { 1, 2 }, (Collections.Generic.IEnumerable<int>)cast.Invoke(null, new object[] { new object[] { 1, 2 } }));
         }
 
         [Fact]
@@ -80,6 +84,7 @@ namespace System.Tests
             Assert.Contains(typeof(Reflectior).Assembly, assemblies);
 
             Func<Assembly, bool> tests = x => x == typeof(ReflectionTests).Assembly;
+            Assert.Empty(Reflectior.FindDerivedTypes(typeof(Reflectior).Assembly, typeof(IShape)));
             Assert.Equal(new[] { typeof(Square) }, Reflectior.FindDerivedTypes(typeof(IShape), filter: tests));
             Assert.Equal(new[] { typeof(OwnerRepository) }, Reflectior.FindDerivedTypes(typeof(Repository<>), filter: tests));
             Assert.Contains(typeof(Greeter), Reflectior.FindDerivedTypes(typeof(ReflectionTests).Assembly, typeof(IGreeter)));

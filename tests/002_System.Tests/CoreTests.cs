@@ -30,6 +30,7 @@ namespace System.Tests
             Assert.Equal("hello world", Ioc.New<IGreeter>().Greet());
             Assert.Equal("hello ioc", ((IGreeter)Ioc.New(typeof(IGreeter), "ioc")).Greet());
             Assert.Equal("HEY", Reflector.CreateInstance<Speaker>().Say());
+            Assert.Equal("HEY", Ioc.New<LoudSpeaker>().Say());
             Assert.Equal("hello name", Reflector.CreateInstance<IGreeter>("System.Tests.IGreeter, 002_System.Tests", "name").Greet());
             Assert.Equal("hello world", ((IGreeter)Reflector.CreateInstance(typeof(Greeter))).Greet());
             Assert.Throws<ArgumentException>(() => Reflector.CreateInstance<IGreeter>("No.Such.Type"));
@@ -37,6 +38,11 @@ namespace System.Tests
             Assert.False(Ioc.Exist<IComparable>());
             Ioc.Register(typeof(IComparable), typeof(Version));
             Assert.IsType<Version>(Reflector.CreateInstance<IComparable>());
+            var version = new Version(1, 2);
+            Ioc.Provider.RegisterInstance(typeof(ICloneable), version);
+            Ioc.Provider.RegisterInstance(typeof(Version), version);
+            Assert.Same(version, Ioc.New<ICloneable>());
+            Assert.Same(version, Ioc.New<Version>());
         }
 
         [Fact]
@@ -62,6 +68,7 @@ namespace System.Tests
             Assert.Equal("parent", Reflector.GetProperty(owner, "parent.name", true));
             Assert.Equal("parent", Reflector.GetProperty<string>(owner, "Parent.Name"));
             Assert.Equal("owner", Reflector.GetProperty(typeof(Owner), "Kind"));
+            Assert.Equal(5, Reflector.GetProperty(typeof(Owner), "Kind.Length"));
             Assert.Equal("owner", Reflector.GetProperty<string>(typeof(Owner), "kind", true));
             Assert.Throws<ArgumentNullException>(() => Reflector.GetProperty(new Owner(), "Parent.Name"));
 
@@ -88,6 +95,9 @@ namespace System.Tests
             Assert.Equal(new[] { typeof(int), typeof(string) }, select.GetGenericArguments());
             var result = (IEnumerable<string>)Reflector.Invoke(null, select, new[] { 1, 2 }, new Func<int, string>(x => "n" + x));
             Assert.Equal(new[] { "n1", "n2" }, result);
+
+            var cast = Reflector.GetMethod(typeof(Enumerable), "Cast", new[] { typeof(int) }, new[] { typeof(Collections.IEnumerable) });
+            Assert.Equal(new[] { 1, 2 }, (IEnumerable<int>)Reflector.Invoke(null, cast, new object[] { new object[] { 1, 2 } }));
         }
 
         [Fact]

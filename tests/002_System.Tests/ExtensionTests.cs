@@ -107,6 +107,7 @@ namespace System.Tests
             Assert.Equal(new[] { 1, 2 }, list);
 
             Assert.Equal("two", 2.Decode(new Dictionary<int, string> { { 1, "one" }, { 2, "two" } }));
+            Assert.Equal("other", ((int?)7).Decode(new Dictionary<int, string> { { 1, "one" } }, "other"));
             Assert.Equal("b", ((int?)null).Decode("a", "b"));
 
             Assert.True("b".Exists("a", "b"));
