@@ -58,13 +58,16 @@ namespace System
                 value = null;
                 return false;
             }
-            Dictionary<object, Attribute> cache2 = null;
-            if (!cache.TryGetValue(type, out cache2))
+            lock (cache)
             {
-                value = null;
-                return false;
+                Dictionary<object, Attribute> cache2 = null;
+                if (!cache.TryGetValue(type, out cache2))
+                {
+                    value = null;
+                    return false;
+                }
+                return cache2.TryGetValue(key, out value);
             }
-            return cache2.TryGetValue(key, out value);
         }
 
         private static void SetCache(Type type, object key, Attribute attr)
@@ -80,7 +83,7 @@ namespace System
                     cache2 = new Dictionary<object, Attribute>();
                     cache.Add(type, cache2);
                 }
-                cache2.Add(key, attr);
+                cache2[key] = attr;
             }
 
         }
@@ -195,6 +198,8 @@ namespace System
                     return (expr as MemberExpression).Member as MemberInfo;
                 case ExpressionType.Call:
                     return (expr as MethodCallExpression).Method as MemberInfo;
+                case ExpressionType.Convert:
+                    return GetMemberInfo((expr as UnaryExpression).Operand);
                 default:
                     return null;
             }

@@ -154,7 +154,10 @@ namespace System
         {
             string tempFile = GetTempRelativePath();
 
-            SaveFile(GetPath(tempFile), stream);
+            if (!SaveFile(GetPath(tempFile), stream))
+            {
+                return null;
+            }
 
             return tempFile;
         }
@@ -262,7 +265,8 @@ namespace System
         public static string MapPath(string path)
         {
             var system_Web = AppDomain.CurrentDomain.GetAssemblies()
-                .FirstOrDefault(x => x.FullName.StartsWith("System.Web, "));
+                .FirstOrDefault(x => x.FullName.StartsWith("System.Web, ")
+                    && Reflectior.GetProperty(x.GetType("System.Web.HttpContext"), "Current", false) != null);
 
             if (system_Web == null)
             {

@@ -340,12 +340,12 @@ namespace System
                     {
                         var equal = true;
                         var parameters = item.GetParameters();
-                        if (parameters.Length != arguemnts.Length) continue;
-                        for (int i = 0; i < parameters.Length; i++)
+                        if (arguemnts != null && parameters.Length != arguemnts.Length) continue;
+                        for (int i = 0; arguemnts != null && i < parameters.Length; i++)
                         {
                             var parameter = parameters[i];
                             if (parameter.ParameterType.IsGenericParameter) continue;
-                            if (!arguemnts[i].IsAssignableFrom(parameter.ParameterType))
+                            if (parameter.ParameterType.ContainsGenericParameters ? !arguemnts[i].IsAssignableFrom(parameter.ParameterType) : !parameter.ParameterType.IsAssignableFrom(arguemnts[i]))
                             {
                                 equal = false;
                                 break;
@@ -353,7 +353,7 @@ namespace System
                         }
                         if (item.IsGenericMethod)
                         {
-                            if (item.GetGenericArguments().Length != generics.Length) continue;
+                            if (generics == null || item.GetGenericArguments().Length != generics.Length) continue;
                             if (!equal) continue;
                             method = item.MakeGenericMethod(generics);
                             break;
@@ -397,11 +397,12 @@ namespace System
 
         public static IEnumerable<Type> FindDerivedTypes(IEnumerable<Assembly> assemblies, Type baseType, bool findNonPublic)
         {
-            lock (DerivedTypes)
+            var derivedTypes = DerivedTypes;
+            lock (derivedTypes)
             {
                 IEnumerable<Type> types;
-                var key = assemblies.Join(x => x.ManifestModule.Name) + "|" + baseType.FullName;
-                if (!DerivedTypes.TryGetValue(key, out types))
+                var key = assemblies.Join(x => x.ManifestModule.Name) + "|" + baseType.FullName + "|" + findNonPublic;
+                if (!derivedTypes.TryGetValue(key, out types))
                 {
                     var ts = new List<Type>();
 
@@ -430,7 +431,7 @@ namespace System
 
                     types = ts;
 
-                    DerivedTypes.Add(key, ts);
+                    derivedTypes.Add(key, ts);
                 }
                 return types;
             }
@@ -442,9 +443,9 @@ namespace System
             {
                 return true;
             }
-            else if (type.BaseType != null && type.BaseType.IsGenericType)
+            else if (type.BaseType != null)
             {
-                return CheckGenericType(baseType, type.BaseType.GetGenericTypeDefinition());
+                return CheckGenericType(baseType, type.BaseType.IsGenericType ? type.BaseType.GetGenericTypeDefinition() : type.BaseType);
             }
             return false;
         }
@@ -459,12 +460,13 @@ namespace System
             {
                 if (valueConverter == null)
                 {
-                    valueConverter = new List<IValueConverter>();
+                    var converters = new List<IValueConverter>();
                     //將有實作 IValueConverter 的物件轉換成 Instance 加入
                     foreach (var converter in FindDerivedTypes(typeof(Reflectior).Assembly, typeof(IValueConverter), false))
                     {
-                        valueConverter.Add(GetInstance(converter) as IValueConverter);
+                        converters.Add(GetInstance(converter) as IValueConverter);
                     }
+                    valueConverter = converters;
                 }
                 return valueConverter;
             }
@@ -485,7 +487,7 @@ namespace System
         {
             BindingFlags behavor = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             MethodInfo method;
-            if (args != null && args.Length > 0)
+            if (args != null && args.Length > 0 && !args.Contains(null))
             {
                 method = sourceType.GetMethod(methodName, behavor, null, args.Select(x => x.GetType()).ToArray(), null);
             }

@@ -34,7 +34,7 @@ namespace System
             if (enumeratorWarpper == null)
             {
                 enumeratorWarpper = new SplitEnumeratorWarpper<T>(_enumerator, _size);
-                return true;
+                return enumeratorWarpper.Peek();
             }
             else
             {
@@ -46,7 +46,7 @@ namespace System
                 if (enumeratorWarpper.MoveResult)
                 {
                     enumeratorWarpper = new SplitEnumeratorWarpper<T>(_enumerator, _size);
-                    return true;
+                    return enumeratorWarpper.Peek();
                 }
             }
 
@@ -59,6 +59,7 @@ namespace System
 
             readonly IEnumerator<TClass> enumerator;
             readonly int size;
+            bool peeked;
 
             public int MoveCount { get; private set; }
             public bool MoveResult { get; private set; }
@@ -75,11 +76,20 @@ namespace System
             }
 
 
+            /// <summary>
+            /// 先讀取第一筆，沒有資料時不產生此份
+            /// </summary>
+            public bool Peek()
+            {
+                return peeked = this.enumerator.MoveNext();
+            }
+
             public bool MoveNext()
             {
                 if (this.MoveCount < size)
                 {
-                    MoveResult = this.enumerator.MoveNext();
+                    MoveResult = peeked || this.enumerator.MoveNext();
+                    peeked = false;
                     if (MoveResult)
                     {
                         MoveCount += 1;

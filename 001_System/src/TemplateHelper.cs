@@ -36,7 +36,8 @@ namespace System
 
             var sb = new StringBuilder(template);
             Match m;
-            while ((m = regex.Match(sb.ToString())).Success)
+            int start = 0;
+            while ((m = regex.Match(sb.ToString(), start)).Success)
             {
                 var formatGroup = m.Groups["format"];
                 object value;
@@ -51,10 +52,11 @@ namespace System
                     }
                     else
                     {
-                        strValue = value.ToString();
+                        strValue = value == null ? null : value.ToString();
                     }
                 }
-                sb.Replace(m.Value, strValue);
+                sb.Replace(m.Value, strValue, m.Index, m.Length);
+                start = m.Index + (strValue ?? string.Empty).Length;
             }
 
             return sb.ToString();

@@ -45,6 +45,7 @@ namespace System
             if (image != null)
             {
                 image.Save(filePath, Drawing.Imaging.ImageFormat.Jpeg);
+                image.Dispose();
             }
         }
     }

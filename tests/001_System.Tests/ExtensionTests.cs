@@ -111,6 +111,10 @@ namespace System.Tests
                 lazy.Add(items.ToArray());
             });
             Assert.Equal(new[] { new[] { 1, 2 }, new[] { 3, 4 }, new[] { 5 } }, lazy);
+            var counts = new List<int>();
+            Enumerable.Range(1, 4).Split(2, batch => counts.Add(batch.Count()));
+            new int[0].Split(2, batch => counts.Add(batch.Count()));
+            Assert.Equal(new[] { 2, 2 }, counts);
             Assert.Throws<ArgumentNullException>(() => Enumerable.Range(1, 5).Split(2, null));
 
             var list = new List<int> { 1 };
@@ -200,6 +204,7 @@ namespace System.Tests
             Assert.True(AttributeHelper.HasAttribute(new Tagged(), typeof(SerializableAttribute)));
             Assert.True(AttributeHelper.HasAttribute<Tagged>(x => x.Name, typeof(MapAttribute)));
             Assert.True(AttributeHelper.HasAttribute<Tagged>(x => x.ToString(), new Type[0]));
+            Assert.False(AttributeHelper.HasAttribute<Owner>(x => x.Count, typeof(MapAttribute)));
             Assert.False(AttributeHelper.CompareAttributies(new[] { typeof(MapAttribute), typeof(DescriptionAttribute) }, new object[] { new MapAttribute(1) }));
             Assert.Empty(AttributeHelper.FindAssignTypes(typeof(MapAttribute)));
         }

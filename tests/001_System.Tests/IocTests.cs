@@ -9,6 +9,8 @@ namespace System.Tests
 
     public class Square : IShape, IPolygon { }
 
+    class HiddenShape : IShape { }
+
     public class MemoryCacheProvider : ICacheProvider
     {
         private readonly SampleCacheProvider inner = new SampleCacheProvider();

@@ -18,6 +18,10 @@ namespace System.Tests
             Assert.Equal(0, Reflectior.ConvertValue<int>(" "));
             Assert.Null(Reflectior.ConvertValue<int?>(""));
             Assert.Null(Reflectior.ConvertValue<string>(" "));
+
+            object empty = null;
+            Assert.True(new Plus.EnumConverter().Convert(typeof(DayOfWeek), ref empty));
+            Assert.Equal(DayOfWeek.Sunday, empty);
         }
 
         [Fact]
@@ -29,6 +33,7 @@ namespace System.Tests
             Assert.Equal("abab", Reflectior.Invoke<string>(owner, "Echo", "ab", 2));
             Assert.Throws<InvalidOperationException>(() => Reflectior.Invoke(owner, "Missing", 1));
             Assert.Equal("x", Reflectior.Invoke(typeof(Owner).GetMethod("Echo", new[] { typeof(string) }), new object[] { "x" }));
+            Assert.Equal(false, Reflectior.Invoke(owner, "Equals", new object[] { null }));
 
             Assert.Equal("parent", Reflectior.GetProperty(owner, "Parent.Name"));
             Assert.Equal("parent", Reflectior.GetProperty<string>(owner, "parent.name", true));
@@ -74,6 +79,11 @@ namespace System.Tests
 
             var cast = Reflectior.GetMethod(typeof(Enumerable), "Cast", new[] { typeof(int) }, new[] { typeof(Collections.IEnumerable) });
             Assert.Equal(new[] { 1, 2 }, (Collections.Generic.IEnumerable<int>)cast.Invoke(null, new object[] { new object[] { 1, 2 } }));
+
+            var writeLine = Reflectior.GetMethod(typeof(Console), "WriteLine", null, new[] { typeof(Owner) });
+            Assert.Equal(typeof(object), writeLine.GetParameters().Single().ParameterType);
+            var create = Reflectior.GetMethod(typeof(Tuple), "Create", new[] { typeof(int), typeof(string) }, null);
+            Assert.Equal(Tuple.Create(1, "a"), create.Invoke(null, new object[] { 1, "a" }));
         }
 
         [Fact]
@@ -86,8 +96,9 @@ namespace System.Tests
             Func<Assembly, bool> tests = x => x == typeof(ReflectionTests).Assembly;
             Assert.Empty(Reflectior.FindDerivedTypes(typeof(Reflectior).Assembly, typeof(IShape)));
             Assert.Equal(new[] { typeof(Square) }, Reflectior.FindDerivedTypes(typeof(IShape), filter: tests));
-            Assert.Equal(new[] { typeof(OwnerRepository) }, Reflectior.FindDerivedTypes(typeof(Repository<>), filter: tests));
+            Assert.Equal(new[] { typeof(OwnerRepository), typeof(CachedOwnerRepository) }, Reflectior.FindDerivedTypes(typeof(Repository<>), filter: tests));
             Assert.Contains(typeof(Greeter), Reflectior.FindDerivedTypes(typeof(ReflectionTests).Assembly, typeof(IGreeter)));
+            Assert.Contains(typeof(HiddenShape), Reflectior.FindDerivedTypes(typeof(ReflectionTests).Assembly, typeof(IShape), true));
         }
     }
 }

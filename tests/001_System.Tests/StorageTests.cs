@@ -31,6 +31,7 @@ namespace System.Tests
             Cacher.SetCache("null", null, 60);
             Assert.Equal("a", Cacher.GetCache("seconds"));
             Assert.Equal(7, Cacher.GetCache<int>("date"));
+            Assert.Equal(0, Cacher.GetCache<int>("absent"));
             Assert.Null(Cacher.GetCache("null"));
 
             Cacher.Remove("seconds");
@@ -76,6 +77,7 @@ namespace System.Tests
             {
                 Assert.Equal(9, stream.ReadByte());
             }
+            Assert.Null(FileHelper.SaveToTemp(new IO.Compression.GZipStream(new MemoryStream(), IO.Compression.CompressionMode.Decompress)));
 
             FileHelper.CreateDirectory("Made", "Deep");
             Assert.True(Directory.Exists(Path.Combine(FileHelper.GetDirectory("Made"), "Deep")));
@@ -83,6 +85,13 @@ namespace System.Tests
             Assert.Throws<ArgumentException>(() => FileHelper.GetPath("..", "outside.txt"));
             Assert.Throws<ArgumentException>(() => FileHelper.CreateDirectory("..", "outside"));
             Assert.Throws<Exception>(() => FileHelper.SaveFile("Notes", "d.txt", " "));
+        }
+
+        [Fact]
+        public void MapPathStaysOnTheApplicationFolderOutsideARequest()
+        {
+            Reflection.Assembly.Load("System.Web, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a");
+            Assert.Equal(FileHelper.RootDirectory, FileHelper.MapPath("~/App_Data"));
         }
 
         [Fact]
@@ -98,6 +107,8 @@ namespace System.Tests
             var datas = new Dictionary<string, object> { { "name", "Ann" }, { "total", 3.5 } };
             Assert.Equal("Dear Ann, you owe 3.50.", TemplateHelper.Transform("Mail.txt", datas));
             Assert.Equal("Dear , you owe .", TemplateHelper.Transform("Mail.txt", new Dictionary<string, object>()));
+            Assert.Equal("Dear , you owe 1.00.", TemplateHelper.Transform("Mail.txt", new Dictionary<string, object> { { "name", null }, { "total", 1 } }));
+            Assert.Equal("Dear ${total:0.00}, you owe 1.00.", TemplateHelper.Transform("Mail.txt", new Dictionary<string, object> { { "name", "${total:0.00}" }, { "total", 1 } }));
 
             var missing = Assert.Throws<Exception>(() => TemplateHelper.Transform("Missing.txt", datas));
             Assert.Contains("Missing.txt", missing.Message);

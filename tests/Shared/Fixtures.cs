@@ -48,4 +48,6 @@ namespace System.Tests
     public class Repository<T> { }
 
     public class OwnerRepository : Repository<Owner> { }
+
+    public class CachedOwnerRepository : OwnerRepository { }
 }

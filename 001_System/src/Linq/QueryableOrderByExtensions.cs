@@ -7,6 +7,7 @@
  * would produce.
  */
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -20,7 +21,7 @@ namespace System.Linq
         /// Holds the open generic Queryable method for each OrderMethod; it is filled lazily and
         /// never cleared.
         /// </summary>
-        private static Dictionary<OrderMethod, MethodInfo> methodCache = new Dictionary<OrderMethod, MethodInfo>();
+        private static IDictionary<OrderMethod, MethodInfo> methodCache = new ConcurrentDictionary<OrderMethod, MethodInfo>();
         private static object _mutex_IQueryableCache = new object();
 
         private static IOrderedQueryable<T> ApplyOrderBy<T>(IQueryable<T> source, string property, OrderMethod orderMethod)

@@ -12,7 +12,7 @@ namespace System.Plus
         {
             if (targetType.IsEnum)
             {
-                value = Enum.Parse(targetType, value.ToString());
+                value = value == null ? Activator.CreateInstance(targetType) : Enum.Parse(targetType, value.ToString());
                 return true;
             }
 
