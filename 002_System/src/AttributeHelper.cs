@@ -61,15 +61,18 @@ namespace System
             }
             else
             {
-                Dictionary<object, Attribute> val = null;
-                if (!cache.TryGetValue(type, out val))
+                lock (cache)
                 {
-                    value = null;
-                    return false;
-                }
-                else
-                {
-                    return val.TryGetValue(key, out value);
+                    Dictionary<object, Attribute> val = null;
+                    if (!cache.TryGetValue(type, out val))
+                    {
+                        value = null;
+                        return false;
+                    }
+                    else
+                    {
+                        return val.TryGetValue(key, out value);
+                    }
                 }
             }
         }
@@ -88,7 +91,7 @@ namespace System
                     cache.Add(type, val);
                 }
 
-                val.Add(key, attr);
+                val[key] = attr;
             }
         }
 
@@ -245,6 +248,8 @@ namespace System
                     return ((MemberExpression)expr).Member;
                 case ExpressionType.Call:
                     return ((MethodCallExpression)expr).Method;
+                case ExpressionType.Convert:
+                    return GetMemberInfo(((UnaryExpression)expr).Operand);
                 default:
                     // For a lambda such as x => x, the body is the parameter itself, and its Type,
                     // which is a MemberInfo, is returned.

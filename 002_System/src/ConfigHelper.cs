@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Configuration;
 
@@ -7,7 +8,7 @@ namespace System
     {
         #region AppSettings
 
-        static Dictionary<string, object> _appSettings = new Dictionary<string, object>();
+        static ConcurrentDictionary<string, object> _appSettings = new ConcurrentDictionary<string, object>();
 
         public static string GetAppSetting(string key)
         {
@@ -17,7 +18,7 @@ namespace System
         public static T GetAppSetting<T>(string key)
         {
             object result;
-            if (_appSettings.TryGetValue(key, out result))
+            if (_appSettings.TryGetValue(key, out result) && result is T)
             {
                 return (T)result;
             }
@@ -34,7 +35,7 @@ namespace System
         public static T GetAppSetting<T>(string key, T defaultValue)
         {
             object result;
-            if (_appSettings.TryGetValue(key, out result))
+            if (_appSettings.TryGetValue(key, out result) && result is T)
             {
                 return (T)result;
             }

@@ -168,7 +168,10 @@ namespace System
         {
             string filePath = GetTempRelativePath();
 
-            SaveFile(GetPath(filePath), stream);
+            if (!SaveFile(GetPath(filePath), stream))
+            {
+                return null;
+            }
 
             return filePath;
         }

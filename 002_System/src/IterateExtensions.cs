@@ -149,13 +149,15 @@ namespace System
                 throw new ArgumentNullException("action");
             }
 
-            var enumerator = list.GetEnumerator();
-            // The batches are produced by SplitEnumerableWarpper, which reads the single
-            // enumerator, and each batch is handed to the action in turn.
-            var wapper = new SplitEnumerableWarpper<T>(enumerator, batch);
-            while (wapper.Next())
+            using (var enumerator = list.GetEnumerator())
             {
-                action(wapper);
+                // The batches are produced by SplitEnumerableWarpper, which reads the single
+                // enumerator, and each batch is handed to the action in turn.
+                var wapper = new SplitEnumerableWarpper<T>(enumerator, batch);
+                while (wapper.Next())
+                {
+                    action(wapper);
+                }
             }
         }
 

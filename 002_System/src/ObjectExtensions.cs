@@ -71,10 +71,10 @@ namespace System
             if (source.Type == null)
                 throw new ArgumentNullException("Type");
 
-            var instance = (T)Activator.CreateInstance(source.Type);
-            if (instance == null)
+            var instance = Activator.CreateInstance(source.Type);
+            if (!(instance is T))
             { throw new TypeLoadException("型別{0}，非實作{1}".FormatWith(source.Type.FullName, typeof(T).FullName)); }
-            return instance;
+            return (T)instance;
         }
 
 

@@ -65,15 +65,16 @@ namespace System
             {
                 if (valueConverter == null)
                 {
-                    valueConverter = new List<IValueConverter>();
+                    var converters = new List<IValueConverter>();
 
                     // findNonPublic is false, so non-public converter classes are not picked up.
                     var types = FindDerivedTypes(typeof(Reflector).Assembly, typeof(IValueConverter), false);
                     foreach (Type type in types)
                     {
                         IValueConverter converter = CreateInstance(type) as IValueConverter;
-                        valueConverter.Add(converter);
+                        converters.Add(converter);
                     }
+                    valueConverter = converters;
                 }
 
                 return valueConverter;
@@ -82,18 +83,18 @@ namespace System
 
         /// <summary>
         /// Looks up instance methods only, public or non-public. With arguments, the overload must
-        /// match the exact runtime type of each argument. Without arguments, the method is looked
-        /// up by name alone, and Type.GetMethod then throws AmbiguousMatchException if several
-        /// overloads share that name. If no method matches, InvalidOperationException is thrown.
+        /// match the exact runtime type of each argument. Without arguments, or with a null one, the
+        /// method is looked up by name alone, and Type.GetMethod then throws AmbiguousMatchException
+        /// if several overloads share that name. If no method matches, InvalidOperationException is
+        /// thrown.
         /// </summary>
         static object InvokeCore(Type sourceType, object source, string methodName, object[] args)
         {
             BindingFlags bindingFlags = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
             MethodInfo method;
 
-            if (args != null && args.Length > 0)
+            if (args != null && args.Length > 0 && !args.Contains(null))
             {
-                // GetType() is called on every argument, so args must not contain null.
                 method = sourceType.GetMethod(methodName, bindingFlags, null, args.Select(x => x.GetType()).ToArray(), null);
             }
             else
@@ -134,13 +135,12 @@ namespace System
         }
 
         /// <summary>
-        /// For an instance method, the given source is replaced by a new instance of
-        /// method.ReflectedType, built without arguments. For a static method, MethodInfo.Invoke
-        /// ignores the target.
+        /// For an instance method without a source, a new instance of method.ReflectedType, built
+        /// without arguments, is used. For a static method, MethodInfo.Invoke ignores the target.
         /// </summary>
         public static object Invoke(object source, MethodInfo method, params object[] args)
         {
-            if (!method.IsStatic)
+            if (!method.IsStatic && source == null)
             {
                 source = CreateInstance(method.ReflectedType);
             }
@@ -485,8 +485,9 @@ namespace System
         /// Only when both generics and arguemnts are null is the plain name lookup used. A method
         /// that is the only one of its name is returned without checking its arguments, made with
         /// generics when it is generic. Otherwise
-        /// each overload with the same parameter count is checked one position at a time, and
-        /// overloads whose number of generic arguments differs from generics.Length are skipped.
+        /// each overload with the same parameter count is checked one position at a time (any
+        /// overload when arguemnts is null), and generic overloads are skipped when generics is
+        /// null or its length differs from their number of generic arguments.
         /// The first overload that passes is returned, or null if none does.
         /// </summary>
         public static MethodInfo GetMethod(Type type, string methodName, Type[] generics, Type[] arguemnts)
@@ -511,17 +512,18 @@ namespace System
                     {
                         bool isOk = true;
                         var ps = methodInfo.GetParameters();
-                        if (ps.Length == arguemnts.Length)
+                        if (arguemnts == null || ps.Length == arguemnts.Length)
                         {
-                            for (int i = 0; i < ps.Length; i++)
+                            for (int i = 0; arguemnts != null && i < ps.Length; i++)
                             {
                                 var p = ps[i];
-                                // A position matches if the parameter is a generic parameter, or
-                                // if the requested type is assignable from the parameter type. For
-                                // example, a requested typeof(object) matches a string parameter,
-                                // but a requested typeof(string) does not match an object
-                                // parameter.
-                                if (p.ParameterType.IsGenericParameter || arguemnts[i].IsAssignableFrom(p.ParameterType))
+                                // A position matches if the parameter is a generic parameter, if
+                                // the parameter type accepts the requested type, or, for a
+                                // parameter type built on generic parameters, if the requested
+                                // type is assignable from it. For example, a requested
+                                // typeof(string) matches an object parameter, and a requested
+                                // typeof(IEnumerable) matches an IEnumerable<T> parameter.
+                                if (p.ParameterType.IsGenericParameter || (p.ParameterType.ContainsGenericParameters ? arguemnts[i].IsAssignableFrom(p.ParameterType) : p.ParameterType.IsAssignableFrom(arguemnts[i])))
                                     continue;
 
                                 isOk = false;
@@ -530,7 +532,7 @@ namespace System
 
                             if (methodInfo.IsGenericMethod)
                             {
-                                if (methodInfo.GetGenericArguments().Length != generics.Length)
+                                if (generics == null || methodInfo.GetGenericArguments().Length != generics.Length)
                                 {
                                     continue;
                                 }
@@ -592,21 +594,21 @@ namespace System
 
         /// <summary>
         /// The cache key joins the assemblies' module file names with commas, then adds the base
-        /// type's full name; for example "Core.dll,Web.dll|System.Plus.IValueConverter".
-        /// findNonPublic is not part of the key, so later calls with the same assemblies and base
-        /// type get the list built by the first call. Every caller receives that same List
-        /// instance.
+        /// type's full name and findNonPublic; for example
+        /// "Core.dll,Web.dll|System.Plus.IValueConverter|False". Every caller with that key
+        /// receives the same List instance.
         /// </summary>
         public static IEnumerable<Type> FindDerivedTypes(IEnumerable<Assembly> assemblies, Type baseType, bool findNonPublic)
         {
-            lock (DerivedTypes)
+            var derivedTypes = DerivedTypes;
+            lock (derivedTypes)
             {
                 try
                 {
-                    var key = assemblies.Join(x => x.ManifestModule.Name) + "|" + baseType.FullName;
+                    var key = assemblies.Join(x => x.ManifestModule.Name) + "|" + baseType.FullName + "|" + findNonPublic;
 
                     IEnumerable<Type> values;
-                    if (!DerivedTypes.TryGetValue(key, out values))
+                    if (!derivedTypes.TryGetValue(key, out values))
                     {
                         var list = new List<Type>();
 
@@ -640,7 +642,7 @@ namespace System
                             }
                         }
                         values = list;
-                        DerivedTypes.Add(key, list);
+                        derivedTypes.Add(key, list);
                     }
 
                     return values;
@@ -665,7 +667,7 @@ namespace System
         /// Walks base classes only, not interfaces. For example, with UserRepo :
         /// Repository&lt;User&gt; and baseType Repository&lt;&gt;, the base Repository&lt;User&gt;
         /// is generic, so the walk recurses with its definition Repository&lt;&gt;, which equals
-        /// baseType and returns true. The walk stops at the first base class that is not generic.
+        /// baseType and returns true. A base class that is not generic is walked as it is.
         /// </summary>
         private static bool CheckGenericType(Type baseType, Type type)
         {
@@ -674,9 +676,9 @@ namespace System
                 return true;
             }
 
-            if (type.BaseType != null && type.BaseType.IsGenericType)
+            if (type.BaseType != null)
             {
-                return CheckGenericType(baseType, type.BaseType.GetGenericTypeDefinition());
+                return CheckGenericType(baseType, type.BaseType.IsGenericType ? type.BaseType.GetGenericTypeDefinition() : type.BaseType);
             }
 
             return false;

@@ -31,7 +31,7 @@ namespace System
             if (enumeratorWarpper == null)
             {
                 enumeratorWarpper = new SplitEnumeratorWarpper<T>(this._enumerator, this._size);
-                return true;
+                return enumeratorWarpper.Peek();
             }
             if (enumeratorWarpper.MoveCount == 0)
                 return false;
@@ -39,7 +39,7 @@ namespace System
             if (enumeratorWarpper.MoveResult == true)
             {
                 enumeratorWarpper = new SplitEnumeratorWarpper<T>(this._enumerator, this._size);
-                return true;
+                return enumeratorWarpper.Peek();
             }
             return false;
         }
@@ -47,6 +47,7 @@ namespace System
         {
             readonly IEnumerator<TClass> enumerator;
             readonly int size;
+            bool peeked;
             public int MoveCount { get; private set; }
             public bool MoveResult { get; private set; }
             public SplitEnumeratorWarpper(IEnumerator<TClass> enumerator, int size)
@@ -66,11 +67,20 @@ namespace System
 
             #region IEnumerator Members
 
+            /// <summary>
+            /// 先讀取第一筆，沒有資料時不產生此份
+            /// </summary>
+            public bool Peek()
+            {
+                return peeked = enumerator.MoveNext();
+            }
+
             public bool MoveNext()
             {
                 if (MoveCount < size)
                 {
-                    MoveResult = enumerator.MoveNext();
+                    MoveResult = peeked || enumerator.MoveNext();
+                    peeked = false;
                     if (MoveResult)
                         MoveCount++;
                     return MoveResult;

@@ -355,7 +355,11 @@ namespace System
         /// <returns></returns>
         public static string GetSha1Hash(this string value)
         {
-            var hash = sha1.ComputeHash(Encoding.UTF8.GetBytes(value));
+            byte[] hash;
+            lock (sha1)
+            {
+                hash = sha1.ComputeHash(Encoding.UTF8.GetBytes(value));
+            }
             var builder = string.Empty;
 
             foreach (byte item in hash)

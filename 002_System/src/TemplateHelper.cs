@@ -18,7 +18,8 @@ namespace System
             string template = GetTemplate(templatePath, templateName);
             var sb = new StringBuilder(template);
             Match match;
-            while ((match = regex.Match(sb.ToString())).Success)
+            int start = 0;
+            while ((match = regex.Match(sb.ToString(), start)).Success)
             {
                 var fGroup = match.Groups["format"];
 
@@ -34,10 +35,11 @@ namespace System
                     }
                     else
                     {
-                        result = value.ToString();
+                        result = value == null ? null : value.ToString();
                     }
                 }
-                sb.Replace(match.Value, result);
+                sb.Replace(match.Value, result, match.Index, match.Length);
+                start = match.Index + (result ?? string.Empty).Length;
             }
             return sb.ToString();
         }

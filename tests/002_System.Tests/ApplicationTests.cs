@@ -5,6 +5,7 @@ using System.Data;
 using System.IO;
 using System.Provider;
 using System.Securities;
+using System.Threading;
 using System.Xml;
 using Xunit;
 
@@ -94,6 +95,11 @@ namespace System.Tests
             var user = new User { Id = 3, Name = "ann" };
             identity.SetCurrentUser(user);
             Assert.Same(user, new DefaultIdentityProvider().CurrentUser);
+            User other = null;
+            var thread = new Thread(() => other = new DefaultIdentityProvider().CurrentUser);
+            thread.Start();
+            thread.Join();
+            Assert.Same(empty, other);
             Assert.False(identity.IsAuthenticated);
             Assert.False(identity.IsUserInRole("ann", "admin"));
             Assert.False(identity.HasPermission("home", "index"));

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Provider.Caching;
 using System.Reflection;
@@ -18,6 +19,11 @@ namespace System.Tests
     public class LoudSpeaker : Speaker
     {
         public override string Say() { return "HEY"; }
+    }
+
+    class QuietSpeaker : Speaker
+    {
+        public override string Say() { return "hey"; }
     }
 
     public class CoreTests
@@ -63,6 +69,8 @@ namespace System.Tests
             Assert.Equal(5, Reflector.Invoke(owner, "Add", 2, 3));
             Assert.Equal("abab", Reflector.Invoke<string>(owner, "Echo", "ab", 2));
             Assert.Equal("x", Reflector.Invoke(null, typeof(Owner).GetMethod("Echo", new[] { typeof(string) }), "x"));
+            Assert.Equal("hello given", Reflector.Invoke(new Greeter("given"), typeof(Greeter).GetMethod("Greet")));
+            Assert.Equal(false, Reflector.Invoke(owner, "Equals", new object[] { null }));
             Assert.Throws<InvalidOperationException>(() => Reflector.Invoke(owner, "Missing", 1));
 
             Assert.Equal("parent", Reflector.GetProperty(owner, "parent.name", true));
@@ -98,6 +106,11 @@ namespace System.Tests
 
             var cast = Reflector.GetMethod(typeof(Enumerable), "Cast", new[] { typeof(int) }, new[] { typeof(Collections.IEnumerable) });
             Assert.Equal(new[] { 1, 2 }, (IEnumerable<int>)Reflector.Invoke(null, cast, new object[] { new object[] { 1, 2 } }));
+
+            var writeLine = Reflector.GetMethod(typeof(Console), "WriteLine", null, new[] { typeof(Owner) });
+            Assert.Equal(typeof(object), writeLine.GetParameters().Single().ParameterType);
+            var create = Reflector.GetMethod(typeof(Tuple), "Create", new[] { typeof(int), typeof(string) }, null);
+            Assert.Equal(Tuple.Create(1, "a"), Reflector.Invoke(null, create, 1, "a"));
         }
 
         [Fact]
@@ -106,7 +119,8 @@ namespace System.Tests
             Assert.Contains(typeof(CoreTests).Assembly, Reflector.GetAssemblies());
             Func<Assembly, bool> tests = x => x == typeof(CoreTests).Assembly;
             Assert.Equal(new[] { typeof(LoudSpeaker) }, Reflector.FindDerivedTypes(typeof(Speaker), filter: tests));
-            Assert.Equal(new[] { typeof(OwnerRepository) }, Reflector.FindDerivedTypes(typeof(CoreTests).Assembly, typeof(Repository<>)));
+            Assert.Equal(new[] { typeof(OwnerRepository), typeof(CachedOwnerRepository) }, Reflector.FindDerivedTypes(typeof(CoreTests).Assembly, typeof(Repository<>)));
+            Assert.Contains(typeof(QuietSpeaker), Reflector.FindDerivedTypes(typeof(CoreTests).Assembly, typeof(Speaker), true));
         }
 
         [Fact]
@@ -118,6 +132,7 @@ namespace System.Tests
             Cacher.SetCache("default", "d");
             Assert.Equal("a", Cacher.GetCache("kept"));
             Assert.Equal(7, Cacher.GetCache<int>("date"));
+            Assert.Equal(0, Cacher.GetCache<int>("absent"));
             Cacher.Remove("default");
             Assert.Null(Cacher.GetCache("default"));
             Cacher.RemoveAll();
@@ -169,6 +184,7 @@ namespace System.Tests
             {
                 Assert.Equal(9, stream.ReadByte());
             }
+            Assert.Null(FileHelper.SaveToTemp(new GZipStream(new MemoryStream(), CompressionMode.Decompress)));
 
             FileHelper.CreateDirectory("Made", "Deep");
             Assert.True(FileHelper.ExistsDirectory(Path.Combine("Made", "Deep")));
@@ -187,6 +203,8 @@ namespace System.Tests
         {
             var datas = new Dictionary<string, object> { { "name", "Ann" }, { "total", 3.5 } };
             Assert.Equal("Dear Ann, you owe 3.50.", TemplateHelper.Transform("Mail.txt", datas));
+            Assert.Equal("Dear , you owe 1.00.", TemplateHelper.Transform("Mail.txt", new Dictionary<string, object> { { "name", null }, { "total", 1 } }));
+            Assert.Equal("Dear ${total:0.00}, you owe 1.00.", TemplateHelper.Transform("Mail.txt", new Dictionary<string, object> { { "name", "${total:0.00}" }, { "total", 1 } }));
             Assert.Contains("Missing.txt", Assert.Throws<Exception>(() => TemplateHelper.Transform("Missing.txt", datas)).Message);
         }
 

@@ -99,6 +99,10 @@ namespace System.Tests
                 lazy.Add(items.ToArray());
             });
             Assert.Equal(new[] { new[] { 1, 2 }, new[] { 3, 4 }, new[] { 5 } }, lazy);
+            var counts = new List<int>();
+            Enumerable.Range(1, 4).Split(2, batch => counts.Add(batch.Count()));
+            new int[0].Split(2, batch => counts.Add(batch.Count()));
+            Assert.Equal(new[] { 2, 2 }, counts);
 
             var set = new[] { 1, 1, 2 }.ToHashSet();
             Assert.Equal(2, set.Count);
@@ -152,6 +156,7 @@ namespace System.Tests
             Assert.Single(AttributeHelper.GetAttributes<DescriptionAttribute>(name));
             Assert.True(AttributeHelper.HasAttribute(new Tagged(), typeof(SerializableAttribute)));
             Assert.True(AttributeHelper.HasAttribute<Tagged>(x => x.Name, typeof(DescriptionAttribute)));
+            Assert.False(AttributeHelper.HasAttribute<Owner>(x => x.Count, typeof(DescriptionAttribute)));
             Assert.False(AttributeHelper.HasAttribute(typeof(Tagged).GetProperty("Code"), typeof(DescriptionAttribute)));
             Assert.False(AttributeHelper.CompareAttributies(new[] { typeof(DescriptionAttribute) }, new object[0]));
             Assert.Empty(AttributeHelper.FindAssignTypes(typeof(DescriptionAttribute)));
@@ -172,6 +177,7 @@ namespace System.Tests
             Assert.Equal("1", PropertyHelper.GetProperty(names, "x").GetValue());
             PropertyHelper.GetProperty(names, "y").SetValue("2");
             Assert.Equal("2", PropertyHelper.GetProperty(names, "y").GetValue());
+            Assert.Equal("2", names["y"]);
             Assert.Equal(new[] { "x", "y" }, PropertyHelper.GetProperties(names).Select(x => x.Name));
 
             var tagged = new Tagged { Name = "a" };

@@ -77,7 +77,14 @@ namespace System.Plus
 
             public void SetValue(object value)
             {
-                Reflector.Invoke(instance, "BaseSet", name, value);
+                if (instance is NameValueCollection)
+                {
+                    ((NameValueCollection)instance).Set(name, value == null ? null : value.ToString());
+                }
+                else
+                {
+                    Reflector.Invoke(instance, "BaseSet", name, value);
+                }
             }
         }
     }

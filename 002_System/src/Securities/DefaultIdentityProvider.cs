@@ -5,6 +5,7 @@ namespace System.Securities
     /// </summary>
     public class DefaultIdentityProvider : IIdentityService
     {
+        [ThreadStatic]
         internal static User currentUser;
 
         internal static readonly User EmptyUser = new User();

@@ -63,6 +63,7 @@ namespace System.WebSnapshot
             if (Option.Width < BrowserWidth || Option.Height < BrowserHeight)
             {
                 Image = bmp.GetThumbnailImage(Option.Width, Option.Height, null, IntPtr.Zero);
+                bmp.Dispose();
             }
             else
             {

@@ -11,7 +11,8 @@ namespace System.Provider.Caching
 
         public T GetCache<T>(string cacheId)
         {
-            return (T)MemoryCache.Default[cacheId];
+            var value = MemoryCache.Default[cacheId];
+            return value == null ? default(T) : (T)value;
         }
 
         public void SetCache(string cacheId, object value, int expireSecounds = 60)
