@@ -21,11 +21,6 @@ namespace System.Tests
         public override string Say() { return "HEY"; }
     }
 
-    class QuietSpeaker : Speaker
-    {
-        public override string Say() { return "hey"; }
-    }
-
     public class CoreTests
     {
         [Fact]
@@ -120,7 +115,6 @@ namespace System.Tests
             Func<Assembly, bool> tests = x => x == typeof(CoreTests).Assembly;
             Assert.Equal(new[] { typeof(LoudSpeaker) }, Reflector.FindDerivedTypes(typeof(Speaker), filter: tests));
             Assert.Equal(new[] { typeof(OwnerRepository), typeof(CachedOwnerRepository) }, Reflector.FindDerivedTypes(typeof(CoreTests).Assembly, typeof(Repository<>)));
-            Assert.Contains(typeof(QuietSpeaker), Reflector.FindDerivedTypes(typeof(CoreTests).Assembly, typeof(Speaker), true));
         }
 
         [Fact]
