@@ -193,11 +193,11 @@ namespace System
             switch (expr.NodeType)
             {
                 case ExpressionType.Parameter:
-                    return expr.Type as Type;
+                    return expr.Type;
                 case ExpressionType.MemberAccess:
-                    return (expr as MemberExpression).Member as MemberInfo;
+                    return (expr as MemberExpression).Member;
                 case ExpressionType.Call:
-                    return (expr as MethodCallExpression).Method as MemberInfo;
+                    return (expr as MethodCallExpression).Method;
                 case ExpressionType.Convert:
                     return GetMemberInfo((expr as UnaryExpression).Operand);
                 default:

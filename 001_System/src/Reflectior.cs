@@ -162,7 +162,7 @@ namespace System
             {
                 value = ConvertValue(prop.PropertyType, value);
             }
-            prop.SetValue(source, value, (object[])null);
+            prop.SetValue(source, value, null);
         }
 
         /// <summary>

@@ -232,7 +232,7 @@ namespace System
                 throw new Exception("檔案路徑不得為空");
             }
 
-            var dir = Path.Combine(subDir) as string;
+            var dir = Path.Combine(subDir);
 
             string filePath = Path.Combine(DataDirectory, dir);
 

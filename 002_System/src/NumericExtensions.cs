@@ -6,7 +6,7 @@ namespace System
     {
         public static double RoundUp(this double value, int precision)
         {
-            double mod = Math.Pow(10.0, (double)precision);
+            double mod = Math.Pow(10.0, precision);
             return Math.Ceiling(value * mod) / mod;
         }
     }

@@ -60,7 +60,7 @@ namespace System.Configuration
 
         public bool Contains(string key)
         {
-            return ((T)BaseGet(key)) != null;
+            return BaseGet(key) != null;
         }
 
         public int IndexOf(T element)
@@ -85,8 +85,7 @@ namespace System.Configuration
 
         protected override object GetElementKey(ConfigurationElement element)
         {
-            var type = (T)element;
-            return type.ToString();
+            return element.ToString();
         }
         
         #endregion

@@ -53,7 +53,7 @@ namespace System.Plus
 
             public string Name
             {
-                get { return name.ToString(); }
+                get { return name; }
             }
 
             public Type PropertyType { get; private set; }
