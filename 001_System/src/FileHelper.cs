@@ -169,7 +169,7 @@ namespace System
 
         public static string GetTempRelativePath()
         {
-            var dir = GetDirectory("Temp");
+            GetDirectory("Temp");
             return Path.Combine("Temp", DateTime.Now.ToString("yyyyMMddHHmm-") + Guid.NewGuid().ToString());
         }
 

@@ -283,7 +283,7 @@ namespace System
         public static MethodInfo GetMethod(Type type, string methodName, int? length = null)
         {
             MethodInfo method = null;
-            if (!length.HasValue || length == null)
+            if (length == null)
             {
                 method = type.GetMethod(methodName);
             }

@@ -61,8 +61,7 @@ namespace System
                         path = path.Substring(1);
                     }
 
-                    var physicalPath = new IO.FileInfo(IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path)).FullName;
-                    return physicalPath;
+                    return new IO.FileInfo(IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path)).FullName;
                 }
             }
             else
@@ -72,8 +71,7 @@ namespace System
                 if (path.StartsWith(@"..\"))
                 {
                     var root = webMapPath("~/");
-                    var physicalPath = new IO.FileInfo(IO.Path.Combine(root, path)).FullName;
-                    return physicalPath;
+                    return new IO.FileInfo(IO.Path.Combine(root, path)).FullName;
                 }
                 else
                 {

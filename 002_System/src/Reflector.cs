@@ -454,7 +454,7 @@ namespace System
         public static MethodInfo GetMethod(Type type, string methodName, int? length = null)
         {
             MethodInfo finalMethod = null;
-            if (length == null || length == null)
+            if (length == null)
             {
                 finalMethod = type.GetMethod(methodName, methodBindingFlags);
             }

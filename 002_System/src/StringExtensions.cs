@@ -207,27 +207,21 @@ namespace System
         {
             var settings = GetJsonConvertSetting();
 
-            var result = JsonConvert.DeserializeObject(target, settings);
-
-            return result;
+            return JsonConvert.DeserializeObject(target, settings);
         }
 
         public static object FromJson(this string target, Type type)
         {
             var settings = GetJsonConvertSetting();
 
-            var result = JsonConvert.DeserializeObject(target, type, settings);
-
-            return result;
+            return JsonConvert.DeserializeObject(target, type, settings);
         }
 
         public static T FromJson<T>(this string target)
         {
             var settings = GetJsonConvertSetting();
 
-            var result = JsonConvert.DeserializeObject<T>(target, settings);
-
-            return result;
+            return JsonConvert.DeserializeObject<T>(target, settings);
         }
 
         #endregion
@@ -294,9 +288,7 @@ namespace System
         {
             separators = separators ?? new[] { ',' };
 
-            string[] targets = source.Split(separators, StringSplitOptions.RemoveEmptyEntries);
-
-            return targets;
+            return source.Split(separators, StringSplitOptions.RemoveEmptyEntries);
         }
 
         /// <summary>
