@@ -60,37 +60,37 @@ namespace System
             }
             lock (cache)
             {
-                Dictionary<object, Attribute> cache2 = null;
-                if (!cache.TryGetValue(type, out cache2))
+                Dictionary<object, Attribute> typeCache = null;
+                if (!cache.TryGetValue(type, out typeCache))
                 {
                     value = null;
                     return false;
                 }
-                return cache2.TryGetValue(key, out value);
+                return typeCache.TryGetValue(key, out value);
             }
         }
 
         private static void SetCache(Type type, object key, Attribute attr)
         {
-            Dictionary<object, Attribute> cache2;
+            Dictionary<object, Attribute> typeCache;
             // The lock on the outer dictionary makes sure the inner dictionary for a new attribute
             // type is created once.
             lock (cache)
             {
-                cache2 = null;
-                if (!cache.TryGetValue(type, out cache2))
+                typeCache = null;
+                if (!cache.TryGetValue(type, out typeCache))
                 {
-                    cache2 = new Dictionary<object, Attribute>();
-                    cache.Add(type, cache2);
+                    typeCache = new Dictionary<object, Attribute>();
+                    cache.Add(type, typeCache);
                 }
-                cache2[key] = attr;
+                typeCache[key] = attr;
             }
 
         }
         public static T GetAttribute<T>(Enum value) where T : Attribute
         {
-            Attribute cache2 = null;
-            if (!GetCache(typeof(T), value, out cache2))
+            Attribute attribute = null;
+            if (!GetCache(typeof(T), value, out attribute))
             {
                 Type type = value.GetType();
                 // The enum value is resolved to its field by name. An undefined or combined flags
@@ -101,25 +101,25 @@ namespace System
                     throw new ArgumentException("Type:" + type.FullName + "沒有" + value.ToString());
                 // Inherited attributes are included and only the first match is kept; when none is
                 // found the result is null.
-                cache2 = field.GetCustomAttributes(typeof(T), true).FirstOrDefault() as T;
-                SetCache(typeof(T), value, cache2);
+                attribute = field.GetCustomAttributes(typeof(T), true).FirstOrDefault() as T;
+                SetCache(typeof(T), value, attribute);
             }
 
-            return (T)cache2;
+            return (T)attribute;
         }
 
         public static T GetAttribute<T>(MemberInfo type) where T : Attribute
         {
-            Attribute cache2 = null;
-            if (!GetCache(typeof(T), type, out cache2))
+            Attribute attribute = null;
+            if (!GetCache(typeof(T), type, out attribute))
             {
 
-                cache2 = type.GetCustomAttributes(typeof(T), true).FirstOrDefault() as T;
-                SetCache(typeof(T), type, cache2);
+                attribute = type.GetCustomAttributes(typeof(T), true).FirstOrDefault() as T;
+                SetCache(typeof(T), type, attribute);
 
             }
 
-            return (T)cache2;
+            return (T)attribute;
         }
 
 

@@ -20,7 +20,7 @@ namespace System
 
         object New(Type type, params object[] args);
 
-        bool Exist<type>();
+        bool Exist<T>();
 
         bool Exist(Type type);
 

@@ -56,9 +56,9 @@ namespace System
             return container.Resolve(type, new Arguments().AddTyped(args ?? new object[0]));
         }
 
-        public bool Exist<type>()
+        public bool Exist<T>()
         {
-            return Exist(typeof(type));
+            return Exist(typeof(T));
         }
 
         public bool Exist(Type type)

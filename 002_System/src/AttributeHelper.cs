@@ -63,15 +63,15 @@ namespace System
             {
                 lock (cache)
                 {
-                    Dictionary<object, Attribute> val = null;
-                    if (!cache.TryGetValue(type, out val))
+                    Dictionary<object, Attribute> typeCache = null;
+                    if (!cache.TryGetValue(type, out typeCache))
                     {
                         value = null;
                         return false;
                     }
                     else
                     {
-                        return val.TryGetValue(key, out value);
+                        return typeCache.TryGetValue(key, out value);
                     }
                 }
             }
@@ -84,14 +84,14 @@ namespace System
         {
             lock (cache)
             {
-                Dictionary<object, Attribute> val = null;
-                if (!cache.TryGetValue(type, out val))
+                Dictionary<object, Attribute> typeCache = null;
+                if (!cache.TryGetValue(type, out typeCache))
                 {
-                    val = new Dictionary<object, Attribute>();
-                    cache.Add(type, val);
+                    typeCache = new Dictionary<object, Attribute>();
+                    cache.Add(type, typeCache);
                 }
 
-                val[key] = attr;
+                typeCache[key] = attr;
             }
         }
 

@@ -61,7 +61,7 @@ namespace System.Linq
             }
 
             Type type = typeof(T);
-            var property = propertyExpression.Type;
+            var propertyType = propertyExpression.Type;
 
             // Walks down nested member accesses to the innermost expression, which must be a
             // lambda parameter. A chain rooted in a captured variable or constant fails the cast.
@@ -73,7 +73,7 @@ namespace System.Linq
             var param = (ParameterExpression)root;
             // The key type is the member's own type, so an int property gives Func<T, int> with no
             // boxing. The root parameter must be of type T, or Expression.Lambda throws.
-            var delegateType = typeof(Func<,>).MakeGenericType(type, property);
+            var delegateType = typeof(Func<,>).MakeGenericType(type, propertyType);
             var lambda = Expression.Lambda(delegateType, propertyExpression, new ParameterExpression[] { param });
 
             if (!methodCache.ContainsKey(orderMethod))
@@ -97,9 +97,9 @@ namespace System.Linq
                 }
             }
 
-            MethodInfo getMethod = methodCache[orderMethod];
+            MethodInfo openMethod = methodCache[orderMethod];
 
-            var genericMethod = getMethod.MakeGenericMethod(type, property);
+            var genericMethod = openMethod.MakeGenericMethod(type, propertyType);
 
             // ThenBy and ThenByDescending take IOrderedQueryable, so the invoke throws
             // ArgumentException unless the source is already ordered. The OrderBy methods accept
