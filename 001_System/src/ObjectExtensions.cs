@@ -13,7 +13,7 @@ namespace System
             // Multiplies by 10000 ticks per millisecond, so 1000 gives one second past
             // DateTime.MinValue. Then 1911 years are added, and the unspecified-kind result is
             // treated as UTC by ToLocalTime.
-            var d = new DateTime(utcTicks * 10000L);
+            var d = new DateTime(utcTicks * TimeSpan.TicksPerMillisecond);
             d = d.AddYears(1911);
            
             return d.ToLocalTime();

@@ -15,7 +15,7 @@ namespace System
         /// <param name="utcTicks">UTC Ticks</param>
         public static DateTime ToLocalTime(this long utcTicks)
         {
-            return new DateTime(utcTicks * 10000).AddYears(1911).ToLocalTime();
+            return new DateTime(utcTicks * TimeSpan.TicksPerMillisecond).AddYears(1911).ToLocalTime();
         }
 
 
