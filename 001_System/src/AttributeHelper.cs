@@ -184,9 +184,9 @@ namespace System
         #endregion
 
         /// <summary>
-        /// A parameter body maps to the parameter's type, member access to the member, and a call
-        /// to the method. Any other body, such as the conversion a boxed value-type property
-        /// produces, gives null, and HasAttribute then throws NullReferenceException.
+        /// A parameter body maps to the parameter's type, member access to the member, a call to
+        /// the method, and a conversion, such as a boxed value-type property, to what it converts.
+        /// Any other body gives null, and HasAttribute then throws NullReferenceException.
         /// </summary>
         static MemberInfo GetMemberInfo(Expression expr)
         {

@@ -2,7 +2,7 @@
  * Reads attributes from enum values and members, and tests whether types or members carry a given
  * set of attribute types. GetAttribute results are cached in a static two-level dictionary, per
  * attribute type and then per enum value or MemberInfo, including null when the attribute is
- * absent. Writes to that cache take a lock and reads do not. The HasAttribute overloads reduce an
+ * absent. Reads and writes of that cache take a lock. The HasAttribute overloads reduce an
  * instance, an expression or a member to a MemberInfo, then compare exact attribute types in
  * CompareAttributies.
  */
@@ -188,8 +188,9 @@ namespace System
         /// <param name="vaildAttrs">標記檢查的 Attribute</param>
         public static bool HasAttribute<T>(Expression<Action<T>> expr, params Type[] vaildAttrs)
         {
-            // A method-call body yields its MethodInfo. GetMemberInfo returns null for other body
-            // shapes, and the MemberInfo overload then throws NullReferenceException.
+            // A method-call body yields its MethodInfo. GetMemberInfo returns null for a body that
+            // is no member, call, conversion or parameter, and the MemberInfo overload then throws
+            // NullReferenceException.
             MemberInfo member = GetMemberInfo(expr.Body);
             return HasAttribute(member, vaildAttrs);
         }
