@@ -269,14 +269,14 @@ namespace System
             string[] properotyNames = propertyName.Split(new[] { '.' },
                 StringSplitOptions.RemoveEmptyEntries);
 
-            var attr = source == null ? BindingFlags.Static : BindingFlags.Instance;
-            attr |= BindingFlags.Public | BindingFlags.NonPublic;
-            if (ignoreCase) attr |= BindingFlags.IgnoreCase;
+            var bindingFlags = source == null ? BindingFlags.Static : BindingFlags.Instance;
+            bindingFlags |= BindingFlags.Public | BindingFlags.NonPublic;
+            if (ignoreCase) bindingFlags |= BindingFlags.IgnoreCase;
             // GetField together with GetProperty lets InvokeMember read a field or a property of
             // that name, whichever exists.
-            attr |= BindingFlags.GetField | BindingFlags.GetProperty;
+            bindingFlags |= BindingFlags.GetField | BindingFlags.GetProperty;
 
-            value = type.InvokeMember(properotyNames[0], attr, null, source, null);
+            value = type.InvokeMember(properotyNames[0], bindingFlags, null, source, null);
             for (int i = 1; i < properotyNames.Length; i++)
             {
                 // A null intermediate value stops the walk with ArgumentNullException naming the
@@ -287,8 +287,8 @@ namespace System
                 // members declared only on a derived type can still be reached.
                 type = value.GetType();
                 source = value;
-                attr = (attr & ~BindingFlags.Static) | BindingFlags.Instance;
-                value = type.InvokeMember(properotyNames[i], attr, null, source, null);
+                bindingFlags = (bindingFlags & ~BindingFlags.Static) | BindingFlags.Instance;
+                value = type.InvokeMember(properotyNames[i], bindingFlags, null, source, null);
             }
 
             return value;
